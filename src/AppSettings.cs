@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using YouViewer;
 
 namespace App
 {
@@ -175,7 +176,11 @@ namespace App
 
         public static string ShortTitle { get; set; }
 
-        public static System.Windows.Media.Geometry IconPath { get; set; }
+        /// <summary>
+        /// Held in an object field, so AppSettings loads where WPF is absent (the tests under Mono).
+        /// </summary>
+        public static System.Windows.Media.Geometry IconPath { get { return (System.Windows.Media.Geometry)iconPath; } set { iconPath = value; } }
+        private static object iconPath;
 
         /// <summary>
         /// Each call returns a new list, so callers can change it without affecting later calls.

@@ -25,7 +25,7 @@ namespace App
         internal static async void StartImport()
         {
             string clipboardText = Clipboard.GetText((TextDataFormat)Constants.Value(5464)).Trim();
-            MainViewModel.GetInstance().InputText = clipboardText;
+            MainViewModel.GetInstance().UrlToAdd = clipboardText;
             if (!UrlHelper.IsUrl(clipboardText) || !clipboardText.Contains(StringResources.Get(40113)))
             {
                 MessageBox.Show(string.Concat(StringResources.Get(40124), clipboardText), StringResources.Get(40199), (MessageBoxButton)Constants.Value(5468), (MessageBoxImage)Constants.Value(5472));
@@ -47,12 +47,12 @@ namespace App
                         // value is appended to the configured list address.
                         string source = listUrl == StringResources.Get(40449) ? clipboardText : string.Concat(AppSettings.listUrl, listUrl);
                         List<VideoEntry> videos = await PlaylistReader.GetVideosAsync(source);
-                        string sourceTag = MainViewModel.GetInstance().DownloadFolder;
+                        string sourceTag = MainViewModel.GetInstance().SaveTo;
                         // If the list is empty or the title cannot be cleaned, First() throws and
                         // the entries fall back to the plain download folder.
                         try
                         {
-                            string folder = MainViewModel.GetInstance().DownloadFolder;
+                            string folder = MainViewModel.GetInstance().SaveTo;
                             sourceTag = FormatStringHelper.Join(folder, FormatStringHelper.Limit(FormatStringHelper.Clean(videos.First().PlaylistTitle), Constants.Value(5504)));
                         }
                         catch
@@ -68,9 +68,9 @@ namespace App
                             importedCount += 1;
                             string title = entry.Title;
                             string videoId = entry.VideoId;
-                            string fileFormat = MainViewModel.GetInstance().Settings.FileFormat;
-                            string quality = MainViewModel.GetInstance().Settings.Quality;
-                            string outputPath = MainViewModel.GetInstance().Settings.OutputPath;
+                            string fileFormat = MainViewModel.GetInstance().SelectedVideoQuality.GroupName;
+                            string quality = MainViewModel.GetInstance().SelectedVideoQuality.Value;
+                            string outputPath = MainViewModel.GetInstance().SelectedVideoQuality.Group;
                             int position = entry.Position;
                             AddOrMove(new VideoInfoViewModel(title, videoId, fileFormat, quality, outputPath, sourceTag, position.ToString(numberFormat)));
                         }
@@ -96,14 +96,14 @@ namespace App
                 MainViewModel viewModel = MainViewModel.GetInstance();
                 // On an unreadable id the marker is appended to the input text instead of showing
                 // a dialog.
-                viewModel.InputText = string.Concat(viewModel.InputText, StringResources.Get(40457));
+                viewModel.UrlToAdd = string.Concat(viewModel.UrlToAdd, StringResources.Get(40457));
                 return;
             }
 
             try
             {
                 singleTitle = await FormatSequence.GetTitleAsync(string.Concat(AppSettings.youtubeUrl, singleVideoId));
-                AddOrMove(new VideoInfoViewModel(singleTitle, singleVideoId, MainViewModel.GetInstance().Settings.FileFormat, MainViewModel.GetInstance().Settings.Quality, MainViewModel.GetInstance().Settings.OutputPath, MainViewModel.GetInstance().DownloadFolder));
+                AddOrMove(new VideoInfoViewModel(singleTitle, singleVideoId, MainViewModel.GetInstance().SelectedVideoQuality.GroupName, MainViewModel.GetInstance().SelectedVideoQuality.Value, MainViewModel.GetInstance().SelectedVideoQuality.Group, MainViewModel.GetInstance().SaveTo));
             }
             catch
             {
@@ -118,7 +118,7 @@ namespace App
         {
             VideoMatchFilter filter = new VideoMatchFilter();
             filter.Target = item;
-            ObservableCollection<VideoInfoViewModel> videos = MainViewModel.GetInstance().Videos;
+            ObservableCollection<VideoInfoViewModel> videos = MainViewModel.GetInstance().VideoList;
             if (filter.Target != null)
             {
                 int index = videos.IndexOf(videos.Where(filter.Matches).FirstOrDefault());

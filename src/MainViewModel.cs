@@ -107,6 +107,14 @@ namespace App
             }
         }
 
+        /// <summary>
+        /// The quality list's choice becomes the quality of the links added next.
+        /// </summary>
+        internal void QualityOptionChanged(QualityOption option)
+        {
+            SelectedVideoQuality = option;
+        }
+
         public string SaveTo
         {
             get
