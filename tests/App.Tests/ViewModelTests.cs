@@ -5,6 +5,7 @@ using Xunit;
 
 namespace App.Tests
 {
+    [Collection("site")]
     public class ViewModelTests
     {
         [Fact]
