@@ -34,7 +34,7 @@ namespace App
             }
             AppSettings.installDate = DateTime.Parse(File.ReadAllText(dateFile).Trim(), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
             AppSettings.internetDate = ReadServerDate();
-            AppSettings.DaysSinceInstall = (AppSettings.internetDate - AppSettings.installDate).Days;
+            AppSettings.DaysSinceInstall = (AppSettings.internetDate.Date - AppSettings.installDate.Date).Days;
         }
 
         private static DateTime ReadServerDate()
