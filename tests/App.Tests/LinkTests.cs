@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Threading.Tasks;
 using YouViewer;
 using Xunit;
 
@@ -54,15 +55,15 @@ namespace App.Tests
         }
 
         [Fact]
-        public void TitleOfServedVideo()
+        public async Task TitleOfServedVideo()
         {
-            Assert.Equal("First video", FormatSequence.GetTitleAsync(AppSettings.youtubeUrl + Site.Muxed).Result);
+            Assert.Equal("First video", await FormatSequence.GetTitleAsync(AppSettings.youtubeUrl + Site.Muxed));
         }
 
         [Fact]
-        public void PlaylistIsReadInOrder()
+        public async Task PlaylistIsReadInOrder()
         {
-            var videos = PlaylistReader.GetVideosAsync(AppSettings.listUrl + Site.PlaylistId).Result;
+            var videos = await PlaylistReader.GetVideosAsync(AppSettings.listUrl + Site.PlaylistId);
 
             Assert.Equal(new[] { Site.Muxed, Site.Slow, Site.Third }, videos.Select(x => x.VideoId));
             Assert.Equal(new[] { "First video", "Second video", "Third video" }, videos.Select(x => x.Title));
