@@ -70,9 +70,9 @@ namespace App
                             string videoId = entry.VideoId;
                             string fileFormat = MainViewModel.GetInstance().SelectedVideoQuality.GroupName;
                             string quality = MainViewModel.GetInstance().SelectedVideoQuality.Value;
-                            string outputPath = MainViewModel.GetInstance().SelectedVideoQuality.Group;
+                            string formatGroup = MainViewModel.GetInstance().SelectedVideoQuality.Group;
                             int position = entry.Position;
-                            AddOrMove(new VideoInfoViewModel(title, videoId, fileFormat, quality, outputPath, sourceTag, position.ToString(numberFormat)));
+                            AddOrMove(new VideoInfoViewModel(title, videoId, fileFormat, quality, formatGroup, sourceTag, position.ToString(numberFormat)));
                         }
                     }
                     catch

@@ -19,7 +19,8 @@ namespace App
         /// <summary>Drops the characters a file name cannot hold.</summary>
         internal static string ToSafeFileName(string name)
         {
-            return new string(name.Where(c => !Path.GetInvalidFileNameChars().Contains(c)).ToArray());
+            char[] invalid = Path.GetInvalidFileNameChars();
+            return new string(name.Where(c => !invalid.Contains(c)).ToArray());
         }
 
         internal static string Clean(string name) => ToSafeFileName(name);
