@@ -23,9 +23,9 @@ namespace App.Tests
         public Site()
         {
             Root = Path.Combine(Path.GetTempPath(), "site-" + Guid.NewGuid().ToString("N"));
-            AddVideo(Muxed, "First video", "sine=duration=1", "18.mp4", "140.m4a", "251.webm");
-            AddVideo(Slow, "Second video", "sine=duration=20", "140.m4a");
-            AddVideo(Third, "Third video", "sine=duration=1", "140.m4a");
+            AddVideo(Muxed, "First video", 1, "18.mp4", "140.m4a", "251.webm");
+            AddVideo(Slow, "Second video", 20, "140.m4a");
+            AddVideo(Third, "Third video", 1, "140.m4a");
             Directory.CreateDirectory(Path.Combine(Root, "lists"));
             File.WriteAllLines(Path.Combine(Root, "lists", PlaylistId + ".txt"), new[] { "Three of them", Muxed, Slow, Third });
 
@@ -71,11 +71,12 @@ namespace App.Tests
             return true;
         }
 
-        private void AddVideo(string videoId, string title, string sine, params string[] files)
+        private void AddVideo(string videoId, string title, int seconds, params string[] files)
         {
             string folder = Path.Combine(Root, videoId);
             Directory.CreateDirectory(folder);
-            File.WriteAllLines(Path.Combine(folder, "video.txt"), new[] { title, sine.EndsWith("=1") ? "1" : "20" });
+            File.WriteAllLines(Path.Combine(folder, "video.txt"), new[] { title, seconds.ToString() });
+            string sine = "sine=duration=" + seconds;
             foreach (string file in files)
             {
                 string input = file.EndsWith(".mp4") ? "-f lavfi -i testsrc=duration=1:size=320x240 -f lavfi -i " + sine + " -shortest" : "-f lavfi -i " + sine;
