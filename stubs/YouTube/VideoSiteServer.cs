@@ -195,7 +195,7 @@ namespace YouTube
                 response.StatusCode = 404;
                 return;
             }
-            using (FileStream stream = File.OpenRead(file))
+            using (var stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
             {
                 long start = 0;
                 string range = request.Headers["Range"];

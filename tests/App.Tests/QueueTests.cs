@@ -54,6 +54,20 @@ namespace App.Tests
 
         private static bool Completed(VideoInfoViewModel entry) => entry.Status == StringResources.Get(39883);
 
+        /// <summary>The entry turns completed just before its file is closed, so this waits for the bytes.</summary>
+        private static bool Holds(string path, byte[] expected)
+        {
+            return Site.Until(() =>
+            {
+                using (var stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                using (var copy = new MemoryStream())
+                {
+                    stream.CopyTo(copy);
+                    return copy.ToArray().SequenceEqual(expected);
+                }
+            }, 5);
+        }
+
         [Fact]
         public void DownloadCompletesWithServedBytes()
         {
@@ -63,7 +77,7 @@ namespace App.Tests
             Assert.True(viewModel.IsPlay);
             Assert.True(Site.Until(() => Completed(entry)));
             byte[] served = File.ReadAllBytes(site.MediaFile(Site.Muxed, "140.m4a"));
-            Assert.Equal(served, File.ReadAllBytes(entry.FilePath));
+            Assert.True(Holds(entry.FilePath, served));
             Assert.Equal(Path.GetFullPath(output + StringResources.Get(7211) + "1" + StringResources.Get(39865) + "First video.m4a"), entry.FilePath);
             Assert.Equal(served.Length, entry.ContentLength);
             Assert.Equal(100, entry.Progress);
@@ -82,7 +96,7 @@ namespace App.Tests
             Resume();
 
             Assert.True(Site.Until(() => Completed(entry)));
-            Assert.Equal(served, File.ReadAllBytes(entry.FilePath));
+            Assert.True(Holds(entry.FilePath, served));
         }
 
         [Fact]
@@ -116,7 +130,7 @@ namespace App.Tests
             site.Server.BlockDelayMilliseconds = 0;
             Resume();
             Assert.True(Site.Until(() => Completed(entry)));
-            Assert.Equal(served, File.ReadAllBytes(entry.FilePath));
+            Assert.True(Holds(entry.FilePath, served));
             Assert.Equal(100, entry.Progress);
         }
     }
