@@ -321,6 +321,7 @@ namespace App
                     {
                         // Writing starts at the old length so new bytes append to the partial
                         // file.
+                        DirectoryEnsurer.EnsureDirectory(Path.GetDirectoryName(Holder036.Invoke(currentVideo)));
                         using (FileStream fileStream = FileStreamOpener.Call(Holder036.Invoke(currentVideo), (FileMode)Constants.GetInt32(5140), (FileAccess)Constants.GetInt32(5144)))
                         {
                             if (offset > Constants.GetInt32(5148))

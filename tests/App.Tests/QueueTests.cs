@@ -33,9 +33,9 @@ namespace App.Tests
         }
 
         /// <summary>A queued entry whose format and group ask for no conversion.</summary>
-        private VideoInfoViewModel Queue(string videoId, string title, string position = null)
+        private VideoInfoViewModel Queue(string videoId, string title, string position = null, string folder = null)
         {
-            var entry = new VideoInfoViewModel(title, videoId, StringResources.Get(5447), StringResources.Get(5931), StringResources.Get(5410), output, position);
+            var entry = new VideoInfoViewModel(title, videoId, StringResources.Get(5447), StringResources.Get(5931), StringResources.Get(5410), folder ?? output, position);
             viewModel.VideoList.Add(entry);
             return entry;
         }
@@ -84,6 +84,18 @@ namespace App.Tests
             Assert.Equal("0:01", entry.Duration);
             Assert.Equal("128 kbps", entry.QualityLabel);
             Assert.False(entry.IsDownloading);
+        }
+
+        [Fact]
+        public void MissingFolderIsMadeBeforeTheFileIsWritten()
+        {
+            string missing = Path.Combine(site.Root, "not-yet-" + Guid.NewGuid().ToString("N"));
+            VideoInfoViewModel entry = Queue(Site.Muxed, "First video", "1", Path.Combine(missing, "My mix"));
+            Resume();
+
+            Assert.True(Site.Until(() => Completed(entry)));
+            Assert.StartsWith(missing, entry.FilePath);
+            Assert.True(Holds(entry.FilePath, File.ReadAllBytes(site.MediaFile(Site.Muxed, "140.m4a"))));
         }
 
         [Fact]
