@@ -26,7 +26,7 @@ namespace App
         internal static void InitLicensing()
         {
             IsRegistered = File.Exists(AppSettings.CommonKeyFilePath) && IsValidKey(File.ReadAllText(AppSettings.CommonKeyFilePath).Trim());
-            string dateFile = AppSettings.LocalUserPath + "\\" + AppSettings.strLicenseFile;
+            string dateFile = InstanceHolder064.Resolve(AppSettings.strLicenseFile);
             if (!File.Exists(dateFile))
             {
                 Directory.CreateDirectory(AppSettings.LocalUserPath);

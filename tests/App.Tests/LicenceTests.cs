@@ -9,7 +9,7 @@ namespace App.Tests
     public class LicenceTests : IDisposable
     {
         private readonly Site site;
-        private readonly string dateFile = AppSettings.LocalUserPath + "\\" + AppSettings.strLicenseFile;
+        private readonly string dateFile = InstanceHolder064.Resolve(AppSettings.strLicenseFile);
 
         public LicenceTests(Site site)
         {
