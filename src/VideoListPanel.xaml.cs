@@ -36,9 +36,8 @@ namespace App
         /// </summary>
         private void VideoListView_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            // Sizes the Actions column to the width left after all columns; e.g. a 900 wide
-            // presenter with columns totalling 820 gives 80. The sum includes Actions' own current
-            // width.
+            // Sizes the Actions column to the width left after the other columns; e.g. a 900 wide
+            // presenter with other columns totalling 820 gives 80.
             if (e.WidthChanged)
             {
                 DataGrid dg = VideoGrid;
@@ -53,7 +52,7 @@ namespace App
                         var itemsPresenter = scrollViewer.Content as ItemsPresenter;
                         if (itemsPresenter != null)
                         {
-                            double currentWidth = 0;
+                            double currentWidth = -dg.Columns[5].ActualWidth;
                             for (int i = 0; i < dg.Columns.Count; i++)
                             {
                                 currentWidth += dg.Columns[i].ActualWidth;
