@@ -171,13 +171,13 @@ namespace App
                         && !InstanceHolder028.Invoke(x)
                         && (int)AnchorHolder.Invoke(x) == Constants.GetInt32(1108));
                 }
-                if (!FormatStringHelper.IsNullOrEmpty(candidates))
+                else if (!FormatStringHelper.IsNullOrEmpty(candidates))
                 {
-                    // The extension comes from the lowest-order candidate, which may differ from
-                    // the format picked below. The path may therefore end up with an extension
-                    // that does not match the chosen stream.
+                    // The extension comes from the lowest-order candidate; only candidates in its
+                    // container stay, so the format picked below matches the extension.
                     VideoFormat lowest = candidates.OrderBy(x => FormatOrderReader.Invoke(x)).First();
                     outputPath = Holder127.Call(outputPath, lowest.Container);
+                    candidates = candidates.Where(x => Holder012.Invoke(x.Container, lowest.Container));
                 }
             }
             else
