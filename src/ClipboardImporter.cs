@@ -19,8 +19,8 @@ namespace App
         }
 
         /// <summary>
-        /// Async void, so callers cannot await it or see its failures; every fetch below swallows
-        /// its own exceptions.
+        /// Async void, so callers cannot await it or see its failures; a failed playlist fetch
+        /// falls back to the single video, whose failed fetch is shown in a message box.
         /// </summary>
         internal static async void StartImport()
         {
@@ -105,8 +105,9 @@ namespace App
                 singleTitle = await FormatSequence.GetTitleAsync(string.Concat(AppSettings.youtubeUrl, singleVideoId));
                 AddOrMove(new VideoInfoViewModel(singleTitle, singleVideoId, MainViewModel.GetInstance().SelectedVideoQuality.GroupName, MainViewModel.GetInstance().SelectedVideoQuality.Value, MainViewModel.GetInstance().SelectedVideoQuality.Group, MainViewModel.GetInstance().SaveTo));
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
             }
         }
 
