@@ -171,7 +171,7 @@ namespace App
                         && !InstanceHolder028.Invoke(x)
                         && (int)AnchorHolder.Invoke(x) == Constants.GetInt32(1108));
                 }
-                else if (!FormatStringHelper.IsNullOrEmpty(candidates))
+                else
                 {
                     // The extension comes from the lowest-order candidate; only candidates in its
                     // container stay, so the format picked below matches the extension.
