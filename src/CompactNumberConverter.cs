@@ -14,7 +14,7 @@ namespace App
 		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
 			// The int is formatted with a fixed format string from the resources.
-			return InstanceHolder29.cad48e2d1290b5e9d5feec09ef2620de1((object)(int)value, StringResources.cd82bf9dbb904a41108159e40a30b4fb1(5273));
+			return string.Format(StringResources.Get(5273), (int)value);
 		}
 
 		/// <summary>
@@ -22,7 +22,7 @@ namespace App
 		/// </summary>
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
 		{
-			return Constants.cf2332df990d2895c17cbfab3e12a3c55(860);
+			return Constants.GetInt32(860);
 		}
 	}
 }

@@ -63,8 +63,6 @@ namespace App
 
         internal static int Value(int id) => (int)GetInt64(id);
 
-        internal static int cf2332df990d2895c17cbfab3e12a3c55(int id) => (int)GetInt64(id);
-
-        internal static double c267c565fd44ec3f7e16d787aa2df5730(int id) => GetInt64(id);
+        internal static double GetDouble(int id) => GetInt64(id);
     }
 }

@@ -12,9 +12,8 @@ namespace App
 
     internal static class Holder127
     {
-        internal static string cad48e2d1290b5e9d5feec09ef2620de1(string a, string b) => a + b;
-        internal static string Call(string a, string b) => cad48e2d1290b5e9d5feec09ef2620de1(a, b);
-        internal static string Combine(string a, string b) => cad48e2d1290b5e9d5feec09ef2620de1(a, b);
+        internal static string Call(string a, string b) => a + b;
+        internal static string Combine(string a, string b) => Call(a, b);
     }
 
     internal static class Holder080
@@ -80,56 +79,6 @@ namespace App
     internal static class Holder050
     {
         internal static int Call(int x) => Math.Abs(x);
-    }
-
-    internal static class InstanceHolder29
-    {
-        internal static string cad48e2d1290b5e9d5feec09ef2620de1(object value, string format) => string.Format(format, value);
-    }
-
-    internal static class c8c9b060e69bd13f60f9b023a9b21fcd9
-    {
-        internal static string cad48e2d1290b5e9d5feec09ef2620de1(string format, object a, object b) => string.Format(format, a, b);
-    }
-
-    internal static class WindowHolder
-    {
-        internal static double cad48e2d1290b5e9d5feec09ef2620de1(double x, double newBase) => Math.Log(x, newBase);
-    }
-
-    internal static class cb216f3d41c89b553b50ae107b8455d16
-    {
-        internal static decimal cad48e2d1290b5e9d5feec09ef2620de1(long x) => x;
-    }
-
-    internal static class c0d3ffb427e86b03a39ddbbc3954f9420
-    {
-        internal static decimal cad48e2d1290b5e9d5feec09ef2620de1(decimal a, decimal b) => a / b;
-    }
-
-    internal static class InstanceHolder02
-    {
-        internal static Type cad48e2d1290b5e9d5feec09ef2620de1(RuntimeTypeHandle handle) => Type.GetTypeFromHandle(handle);
-    }
-
-    internal static class InstanceHolder043
-    {
-        internal static bool cad48e2d1290b5e9d5feec09ef2620de1(Type a, Type b) => a != b;
-    }
-
-    internal static class Holder130
-    {
-        internal static InvalidOperationException cad48e2d1290b5e9d5feec09ef2620de1(string message) => new InvalidOperationException(message);
-    }
-
-    internal static class c8c4e91b8c657915bc56c33ba280f44d8
-    {
-        internal static NotSupportedException cad48e2d1290b5e9d5feec09ef2620de1() => new NotSupportedException();
-    }
-
-    internal static class SleeveHolder
-    {
-        internal static NotSupportedException cad48e2d1290b5e9d5feec09ef2620de1() => new NotSupportedException();
     }
 
     internal static class LanternHolder

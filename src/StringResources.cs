@@ -12,10 +12,5 @@ namespace App
         {
             return id.ToString(CultureInfo.InvariantCulture);
         }
-
-        internal static string cd82bf9dbb904a41108159e40a30b4fb1(int id)
-        {
-            return Get(id);
-        }
     }
 }
