@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using YouViewer;
 
@@ -138,7 +139,7 @@ namespace App
             // This is called first so DownloaderCount is final before the registrations below run.
             AppSettings.SetDownloaderCount();
 
-            DirectoryEnsurer.EnsureDirectory(InstanceHolder064.Resolve("WindowTitle"));
+            Directory.CreateDirectory(InstanceHolder064.Resolve("WindowTitle"));
             InstanceHolder130.Register("PassWord");
             Holder102.Register("Logger_Txt");
             Holder113.Register(CompanyName);

@@ -345,9 +345,9 @@ namespace App
             List<VideoInfoViewModel> list = new List<VideoInfoViewModel>();
             foreach (VideoInfoViewModel videoInfoViewModel in VideoList)
             {
-                // Items for which this check returns true stay in the list. Only the rest are
-                // cleared.
-                if (!Holder012.Invoke(WicketHolder.Invoke(videoInfoViewModel), StringResources.Get(3504)))
+                // Items with the status a worker gives the entry it holds stay in the list. Only
+                // the rest are cleared.
+                if (videoInfoViewModel.Status != StringResources.Get(3504))
                 {
                     list.Add(videoInfoViewModel);
                 }

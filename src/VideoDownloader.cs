@@ -24,8 +24,7 @@ namespace App
 
         private static bool IsCancellationRequested()
         {
-            CancellationToken token = CancellationTokenReader.Invoke(AppLifecycle.CancellationSource);
-            return InstanceHolder42.Call(ref token);
+            return AppLifecycle.CancellationSource.Token.IsCancellationRequested;
         }
 
         /// <summary>
@@ -83,7 +82,7 @@ namespace App
             }
             // Where is lazy, so each fallback re-enumerates formats every time the result is
             // checked or iterated.
-            return formats.Where(x => keys.Contains(Holder134.Invoke(x)));
+            return formats.Where(x => keys.Contains(x.FormatCode));
         }
 
         /// <summary>
@@ -95,34 +94,34 @@ namespace App
         private async Task SelectFormatAsync()
         {
             IEnumerable<VideoFormat> formats = FormatSequence.GetFormats(
-                Holder127.Call(AppSettings.youtubeUrl, VideoIdReader.Invoke(currentVideo)),
+                AppSettings.youtubeUrl + currentVideo.VideoId,
                 Constants.GetInt32(5052) != 0);
             // First throws InvalidOperationException when nothing matches. The caller catches it
             // and marks the entry failed.
-            VideoFormat first = formats.First(x => (BoolToInt.Call(FormatSelector.Invoke(x)) ? 1 : 0) == Constants.GetInt32(952));
-            InstanceHolder024.Invoke(currentVideo, FormatSelector.Invoke(first));
+            VideoFormat first = formats.First(x => (string.IsNullOrEmpty(x.Duration) ? 1 : 0) == Constants.GetInt32(952));
+            currentVideo.Duration = first.Duration;
 
             IEnumerable<VideoFormat> candidates = null;
             // The path is built in stages: folder, optional subfolder, safe title, then an
             // extension appended in a later branch.
-            string outputPath = Holder127.Call(OutputFolderReader.Invoke(currentVideo), StringResources.Get(7211));
-            if (!Holder037.Call(InstanceHolder27.Invoke(currentVideo)) && SpoolHolder.Invoke(Holder112.Call()))
+            string outputPath = currentVideo.OutputFolder + StringResources.Get(7211);
+            if (!string.IsNullOrEmpty(currentVideo.Position) && Properties.Settings.Default.NumberPlaylistItems)
             {
-                outputPath = StringConcat4.Call(outputPath, InstanceHolder27.Invoke(currentVideo), StringResources.Get(39865), FormatStringHelper.ToSafeFileName(Holder026.Invoke(currentVideo)));
+                outputPath += currentVideo.Position + StringResources.Get(39865) + FormatStringHelper.ToSafeFileName(currentVideo.Title);
             }
             else
             {
-                outputPath = Holder127.Call(outputPath, FormatStringHelper.ToSafeFileName(Holder026.Invoke(currentVideo)));
+                outputPath += FormatStringHelper.ToSafeFileName(currentVideo.Title);
             }
 
-            if (StringEqualityCheck.Invoke(FormatUrlReader.Invoke(currentVideo), StringResources.Get(5931)))
+            if (string.Equals(currentVideo.Quality, StringResources.Get(5931)))
             {
-                string preset = FormatUrlReader.Invoke(currentVideo);
+                string preset = currentVideo.Quality;
                 if (preset != null)
                 {
                     // Each preset lists keys from most to least preferred. The multi-key call
                     // accepts any of four alternatives at the same rank.
-                    if (InstanceHolder67.Call(preset, StringResources.Get(5667)))
+                    if (preset.Equals(StringResources.Get(5667)))
                     {
                         candidates = FilterIfEmpty(candidates, formats, Constants.GetInt32(956));
                         candidates = FilterIfEmpty(candidates, formats, Constants.GetInt32(960));
@@ -133,7 +132,7 @@ namespace App
                         candidates = FilterIfEmpty(candidates, formats, Constants.GetInt32(980), Constants.GetInt32(984), Constants.GetInt32(988), Constants.GetInt32(992));
                         candidates = FilterIfEmpty(candidates, formats, Constants.GetInt32(1000));
                     }
-                    else if (InstanceHolder67.Call(preset, StringResources.Get(5737)))
+                    else if (preset.Equals(StringResources.Get(5737)))
                     {
                         candidates = FilterIfEmpty(candidates, formats, Constants.GetInt32(1004));
                         candidates = FilterIfEmpty(candidates, formats, Constants.GetInt32(1008));
@@ -144,7 +143,7 @@ namespace App
                         candidates = FilterIfEmpty(candidates, formats, Constants.GetInt32(1028), Constants.GetInt32(1032), Constants.GetInt32(1036), Constants.GetInt32(1040));
                         candidates = FilterIfEmpty(candidates, formats, Constants.GetInt32(1048));
                     }
-                    else if (InstanceHolder67.Call(preset, StringResources.Get(5803)))
+                    else if (preset.Equals(StringResources.Get(5803)))
                     {
                         candidates = FilterIfEmpty(candidates, formats, Constants.GetInt32(1052));
                         candidates = FilterIfEmpty(candidates, formats, Constants.GetInt32(1056));
@@ -153,7 +152,7 @@ namespace App
                         candidates = FilterIfEmpty(candidates, formats, Constants.GetInt32(1068), Constants.GetInt32(1072), Constants.GetInt32(1076), Constants.GetInt32(1080));
                         candidates = FilterIfEmpty(candidates, formats, Constants.GetInt32(1088));
                     }
-                    else if (InstanceHolder67.Call(preset, StringResources.Get(5867)) || InstanceHolder67.Call(preset, StringResources.Get(5931)))
+                    else if (preset.Equals(StringResources.Get(5867)) || preset.Equals(StringResources.Get(5931)))
                     {
                         candidates = FilterIfEmpty(candidates, formats, Constants.GetInt32(1092));
                         candidates = FilterIfEmpty(candidates, formats, Constants.GetInt32(1096));
@@ -165,71 +164,71 @@ namespace App
                 // from the last filter.
                 if (FormatStringHelper.IsNullOrEmpty(candidates))
                 {
-                    outputPath = Holder127.Call(outputPath, StringResources.Get(5309));
+                    outputPath += StringResources.Get(5309);
                     candidates = formats.Where(x => x.Container != null
-                        && Holder012.Invoke(x.Container, StringResources.Get(5309))
-                        && !InstanceHolder028.Invoke(x)
-                        && (int)AnchorHolder.Invoke(x) == Constants.GetInt32(1108));
+                        && x.Container == StringResources.Get(5309)
+                        && !x.Is3D
+                        && (int)x.AdaptiveType == Constants.GetInt32(1108));
                 }
                 else
                 {
                     // The extension comes from the lowest-order candidate; only candidates in its
                     // container stay, so the format picked below matches the extension.
-                    VideoFormat lowest = candidates.OrderBy(x => FormatOrderReader.Invoke(x)).First();
-                    outputPath = Holder127.Call(outputPath, lowest.Container);
-                    candidates = candidates.Where(x => Holder012.Invoke(x.Container, lowest.Container));
+                    VideoFormat lowest = candidates.OrderBy(x => x.Order).First();
+                    outputPath += lowest.Container;
+                    candidates = candidates.Where(x => x.Container == lowest.Container);
                 }
             }
             else
             {
-                outputPath = Holder080.Call(outputPath, StringResources.Get(5318), VideoInfoFieldReader.Invoke(currentVideo));
+                outputPath += StringResources.Get(5318) + currentVideo.FileFormat;
                 candidates = formats.Where(x => x.Container != null
-                    && Holder012.Invoke(x.Container, Holder127.Call(StringResources.Get(5318), VideoInfoFieldReader.Invoke(currentVideo)))
-                    && !InstanceHolder028.Invoke(x)
-                    && (int)AnchorHolder.Invoke(x) == Constants.GetInt32(1116));
+                    && x.Container == StringResources.Get(5318) + currentVideo.FileFormat
+                    && !x.Is3D
+                    && (int)x.AdaptiveType == Constants.GetInt32(1116));
             }
 
             // The computed path is stored only when the entry has no path yet, so a resumed entry
             // keeps its existing file.
-            if (Holder037.Call(Holder036.Invoke(currentVideo)))
+            if (string.IsNullOrEmpty(currentVideo.FilePath))
             {
-                FormatValueSetter.Invoke(currentVideo, FormatStringHelper.NormalizePath(outputPath));
+                currentVideo.FilePath = FormatStringHelper.NormalizePath(outputPath);
             }
 
             VideoFormat chosen = null;
-            if (Holder012.Invoke(FormatUrlReader.Invoke(currentVideo), StringResources.Get(5454)))
+            if (currentVideo.Quality == StringResources.Get(5454))
             {
                 // This preset takes the highest-order candidate outright.
-                chosen = candidates.OrderBy(x => FormatOrderReader.Invoke(x)).Last();
+                chosen = candidates.OrderBy(x => x.Order).Last();
             }
             else
             {
-                IEnumerable<int> orders = candidates.OrderBy(x => FormatOrderReader.Invoke(x)).Select(x => FormatOrderReader.Invoke(x));
-                string preset = FormatUrlReader.Invoke(currentVideo);
+                IEnumerable<int> orders = candidates.OrderBy(x => x.Order).Select(x => x.Order);
+                string preset = currentVideo.Quality;
                 int baseOrder = Constants.GetInt32(5056);
-                if (!StringEqualityCheck.Invoke(preset, StringResources.Get(5931)))
+                if (!string.Equals(preset, StringResources.Get(5931)))
                 {
                     // The preset text is trimmed at both ends and parsed into the target order.
                     // Other presets compare against that target; the preset handled above uses a
                     // fixed base instead.
-                    baseOrder = Holder088.Call(InstanceHolder084.Invoke(preset, Constants.GetInt32(5060), LengthReader.Invoke(preset) - Constants.GetInt32(5064)));
+                    baseOrder = int.Parse(preset.Substring(Constants.GetInt32(5060), preset.Length - Constants.GetInt32(5064)));
                 }
                 // Keeps the order closest to baseOrder. On a tie (>=), the later, higher value
                 // wins. Example: base 720 with orders 480 and 960 gives distances 240 and 240, so
                 // 960 is kept. Aggregate throws on an empty sequence.
-                int targetOrder = orders.Aggregate((x, y) => Holder050.Call(x - baseOrder) >= Holder050.Call(y - baseOrder) ? y : x);
-                chosen = candidates.FirstOrDefault(x => FormatOrderReader.Invoke(x) == targetOrder);
+                int targetOrder = orders.Aggregate((x, y) => Math.Abs(x - baseOrder) >= Math.Abs(y - baseOrder) ? y : x);
+                chosen = candidates.FirstOrDefault(x => x.Order == targetOrder);
             }
 
-            InstanceHolder11.Invoke(currentVideo, Holder126.Invoke(chosen));
+            currentVideo.QualityLabel = chosen.QualityLabel;
             // Some formats carry a label that has to be resolved against another field before use.
-            if (InstanceHolder023.Invoke(chosen))
+            if (chosen.RequiresDecryption)
             {
-                InstanceHolder31.Invoke(currentVideo, FormatSequence.Resolve(Holder122.Invoke(chosen), FormatLabelReader.Invoke(chosen)));
+                currentVideo.DownloadUrl = FormatSequence.Resolve(chosen.Signature, chosen.DownloadUrl);
             }
             else
             {
-                InstanceHolder31.Invoke(currentVideo, FormatLabelReader.Invoke(chosen));
+                currentVideo.DownloadUrl = chosen.DownloadUrl;
             }
         }
 
@@ -242,7 +241,7 @@ namespace App
         {
             do
             {
-                await AwaitableSource.Call(FormatStringHelper.GetPollInterval());
+                await Task.Delay(FormatStringHelper.GetPollInterval());
 
                 bool shouldRetry = false;
                 // The scan and the status change happen under one static lock, so two workers
@@ -251,24 +250,24 @@ namespace App
                 {
                     if (!IsCancellationRequested())
                     {
-                        foreach (VideoInfoViewModel item in InstanceHolder065.Invoke(mainViewModel))
+                        foreach (VideoInfoViewModel item in mainViewModel.VideoList)
                         {
                             // By C# precedence, && binds tighter than ||. The retry limit
                             // therefore applies only to the second failed-type status; the first
                             // two statuses are picked up regardless of retry count.
-                            if (Holder012.Invoke(WicketHolder.Invoke(item), StringResources.Get(9393))
-                                || (Holder012.Invoke(WicketHolder.Invoke(item), StringResources.Get(39608))
-                                    || Holder012.Invoke(WicketHolder.Invoke(item), StringResources.Get(39870)) && Holder013.Invoke(item) < AppSettings.GLOBAL_RETRY_LIMIT))
+                            if (item.Status == StringResources.Get(9393)
+                                || (item.Status == StringResources.Get(39608)
+                                    || item.Status == StringResources.Get(39870) && item.RetryCount < AppSettings.GLOBAL_RETRY_LIMIT))
                             {
                                 currentVideo = item;
-                                if (Holder012.Invoke(WicketHolder.Invoke(item), StringResources.Get(39870)))
+                                if (item.Status == StringResources.Get(39870))
                                 {
                                     // Only retries count toward the limit; fresh entries leave the
                                     // counter unchanged.
-                                    InstanceHolder020.Invoke(item, Holder013.Invoke(item) + Constants.GetInt32(5100));
+                                    item.RetryCount += Constants.GetInt32(5100);
                                 }
-                                InstanceHolder012.Invoke(currentVideo, Constants.GetInt32(5104) != 0);
-                                InstanceHolder013.Invoke(currentVideo, StringResources.Get(3504));
+                                currentVideo.IsDownloading = Constants.GetInt32(5104) != 0;
+                                currentVideo.Status = StringResources.Get(3504);
                                 shouldRetry = true;
                                 break;
                             }
@@ -288,173 +287,171 @@ namespace App
                 }
                 catch (Exception)
                 {
-                    InstanceHolder013.Invoke(currentVideo, StringResources.Get(39870));
-                    InstanceHolder012.Invoke(currentVideo, Constants.GetInt32(5128) != 0);
+                    currentVideo.Status = StringResources.Get(39870);
+                    currentVideo.IsDownloading = Constants.GetInt32(5128) != 0;
                     continue;
                 }
 
                 // Selection may have left the entry finished or failed; skip downloading in either
                 // case.
-                if (Holder012.Invoke(WicketHolder.Invoke(currentVideo), StringResources.Get(39883))
-                    || Holder012.Invoke(WicketHolder.Invoke(currentVideo), StringResources.Get(39870)))
+                if (currentVideo.Status == StringResources.Get(39883)
+                    || currentVideo.Status == StringResources.Get(39870))
                 {
                     continue;
                 }
 
                 try
                 {
-                    HttpWebRequest webRequest = (HttpWebRequest)InstanceHolder119.Call(WebRequestSource.Invoke(currentVideo));
+                    HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(currentVideo.DownloadUrl);
                     long offset = Constants.GetInt32(5132);
                     // Resume: the existing file length becomes the start offset and, when
                     // positive, is sent as a range start.
-                    if (FileExistsCheck.Call(Holder036.Invoke(currentVideo)))
+                    if (File.Exists(currentVideo.FilePath))
                     {
-                        FileInfo info = ContentRangeParser.Call(Holder036.Invoke(currentVideo));
-                        offset = Holder118.Invoke(info);
+                        offset = new FileInfo(currentVideo.FilePath).Length;
                         if (offset > Constants.GetInt32(5136))
                         {
-                            InvoiceHolder.Invoke(webRequest, offset);
+                            webRequest.AddRange(offset);
                         }
                     }
-                    using (WebResponse response = DocketHolder.Invoke(webRequest))
-                    using (Stream responseStream = ResponseStreamGetter.Invoke(response))
+                    using (WebResponse response = webRequest.GetResponse())
+                    using (Stream responseStream = response.GetResponseStream())
                     {
                         // Writing starts at the old length so new bytes append to the partial
                         // file.
-                        DirectoryEnsurer.EnsureDirectory(Path.GetDirectoryName(Holder036.Invoke(currentVideo)));
-                        using (FileStream fileStream = FileStreamOpener.Call(Holder036.Invoke(currentVideo), (FileMode)Constants.GetInt32(5140), (FileAccess)Constants.GetInt32(5144)))
+                        Directory.CreateDirectory(Path.GetDirectoryName(currentVideo.FilePath));
+                        using (FileStream fileStream = new FileStream(currentVideo.FilePath, (FileMode)Constants.GetInt32(5140), (FileAccess)Constants.GetInt32(5144)))
                         {
                             if (offset > Constants.GetInt32(5148))
                             {
-                                Holder001.Invoke(fileStream, offset, (SeekOrigin)Constants.GetInt32(5152));
+                                fileStream.Seek(offset, (SeekOrigin)Constants.GetInt32(5152));
                             }
                             byte[] buffer = new byte[Constants.GetInt32(5156)];
                             // Content length is stored only once, on the first attempt. On resume
                             // the response length covers just the remaining range, so keeping the
                             // original total keeps progress correct.
-                            if (Holder123.Invoke(currentVideo) <= Constants.GetInt32(5160))
+                            if (currentVideo.ContentLength <= Constants.GetInt32(5160))
                             {
-                                ContentLengthWriter.Invoke(currentVideo, InstanceHolder28.Invoke(response));
+                                currentVideo.ContentLength = response.ContentLength;
                             }
                             long bytesSinceTick = Constants.GetInt32(5164);
-                            DateTime tick = InstanceHolder120.Call();
+                            DateTime tick = DateTime.Now;
                             int read;
                             while (true)
                             {
-                                if (IsCancellationRequested() || (read = Holder024.Invoke(responseStream, buffer, Constants.GetInt32(5200), buffer.Length)) <= Constants.GetInt32(5204))
+                                if (IsCancellationRequested() || (read = responseStream.Read(buffer, Constants.GetInt32(5200), buffer.Length)) <= Constants.GetInt32(5204))
                                 {
                                     break;
                                 }
-                                BufferWriteCall.Invoke(fileStream, buffer, Constants.GetInt32(5168), read);
+                                fileStream.Write(buffer, Constants.GetInt32(5168), read);
                                 offset += read;
                                 bytesSinceTick += read;
                                 // Progress is offset relative to the stored total. If that total
                                 // is zero, the division throws and the catch below marks the entry
                                 // failed.
-                                ProgressWriter.Invoke(currentVideo, (int)(offset * Constants.GetInt64(5172) / Holder123.Invoke(currentVideo) * Constants.GetInt64(5180)));
-                                TimeSpan elapsed = InstanceHolder134.Call(InstanceHolder120.Call(), tick);
-                                int elapsedMilliseconds = (int)FixtureHolder.Call(ref elapsed);
+                                currentVideo.Progress = (int)(offset * Constants.GetInt64(5172) / currentVideo.ContentLength * Constants.GetInt64(5180));
+                                int elapsedMilliseconds = (int)(DateTime.Now - tick).TotalMilliseconds;
                                 // Speed is recomputed once per scan interval from bytes read since
                                 // the last tick, then the counters reset.
                                 if (elapsedMilliseconds > AppSettings.TIME_INTERVAL_QUEQUE_MANAGER_SCAN)
                                 {
-                                    InstanceHolder112.Invoke(currentVideo, (int)(bytesSinceTick / Constants.GetInt64(5188) / elapsedMilliseconds));
+                                    currentVideo.Speed = (int)(bytesSinceTick / Constants.GetInt64(5188) / elapsedMilliseconds);
                                     bytesSinceTick = Constants.GetInt32(5196);
-                                    tick = InstanceHolder120.Call();
+                                    tick = DateTime.Now;
                                 }
                             }
                             // A cancelled transfer keeps the partial file and resets the status so
                             // the entry can resume later.
                             if (IsCancellationRequested())
                             {
-                                InstanceHolder013.Invoke(currentVideo, StringResources.Get(9393));
-                                InstanceHolder012.Invoke(currentVideo, Constants.GetInt32(5208) != 0);
+                                currentVideo.Status = StringResources.Get(9393);
+                                currentVideo.IsDownloading = Constants.GetInt32(5208) != 0;
                                 return;
                             }
-                            InstanceHolder013.Invoke(currentVideo, StringResources.Get(39883));
-                            ProgressWriter.Invoke(currentVideo, Constants.GetInt32(5212));
-                            InstanceHolder012.Invoke(currentVideo, Constants.GetInt32(5216) != 0);
+                            currentVideo.Status = StringResources.Get(39883);
+                            currentVideo.Progress = Constants.GetInt32(5212);
+                            currentVideo.IsDownloading = Constants.GetInt32(5216) != 0;
                         }
 
-                        if (FormatTypeReader.Invoke(currentVideo) != null
-                            && Holder012.Invoke(FormatTypeReader.Invoke(currentVideo), StringResources.Get(6449))
-                            && Holder123.Invoke(currentVideo) < Constants.GetInt32(5220))
+                        if (currentVideo.FormatGroup != null
+                            && currentVideo.FormatGroup == StringResources.Get(6449)
+                            && currentVideo.ContentLength < Constants.GetInt32(5220))
                         {
-                            string sourcePath = Holder036.Invoke(currentVideo);
+                            string sourcePath = currentVideo.FilePath;
                             // The target path replaces everything from the last occurrence of the
                             // separator character with the new suffix.
-                            string targetPath = Holder127.Call(InstanceHolder084.Invoke(sourcePath, Constants.GetInt32(5224), Holder049.Invoke(sourcePath, (char)Constants.GetInt32(5228))), StringResources.Get(39902));
-                            FFMpegConverter converter = FfmpegConverterFactory.Call();
-                            FfmpegPathSetter.Invoke(converter, AppSettings.FfmpegPath);
-                            ConvertSettings settings = ConvertSettingsFactory.Call();
+                            string targetPath = sourcePath.Substring(Constants.GetInt32(5224), sourcePath.LastIndexOf((char)Constants.GetInt32(5228))) + StringResources.Get(39902);
+                            FFMpegConverter converter = new FFMpegConverter();
+                            converter.FFMpegToolPath = AppSettings.FfmpegPath;
+                            ConvertSettings settings = new ConvertSettings();
                             settings.VideoCodec = StringResources.Get(39911);
                             settings.AudioCodec = StringResources.Get(39926);
                             settings.CustomOutputArgs = StringResources.Get(39935);
-                            FfmpegConverterRunner.Invoke(converter, sourcePath, null, targetPath, null, settings);
+                            converter.ConvertMedia(sourcePath, null, targetPath, null, settings);
                         }
 
-                        if (FormatTypeReader.Invoke(currentVideo) != null
-                            && Holder012.Invoke(FormatTypeReader.Invoke(currentVideo), StringResources.Get(6300)))
+                        if (currentVideo.FormatGroup != null
+                            && currentVideo.FormatGroup == StringResources.Get(6300))
                         {
-                            string sourcePath = Holder036.Invoke(currentVideo);
-                            string targetPath = Holder127.Call(InstanceHolder084.Invoke(sourcePath, Constants.GetInt32(5232), Holder049.Invoke(sourcePath, (char)Constants.GetInt32(5236))), StringResources.Get(39950));
-                            FFMpegConverter converter = FfmpegConverterFactory.Call();
-                            FfmpegPathSetter.Invoke(converter, AppSettings.FfmpegPath);
-                            ConvertSettings settings = ConvertSettingsFactory.Call();
+                            string sourcePath = currentVideo.FilePath;
+                            string targetPath = sourcePath.Substring(Constants.GetInt32(5232), sourcePath.LastIndexOf((char)Constants.GetInt32(5236))) + StringResources.Get(39950);
+                            FFMpegConverter converter = new FFMpegConverter();
+                            converter.FFMpegToolPath = AppSettings.FfmpegPath;
+                            ConvertSettings settings = new ConvertSettings();
                             settings.VideoCodec = StringResources.Get(39926);
                             settings.AudioCodec = StringResources.Get(39926);
                             settings.CustomOutputArgs = StringResources.Get(39935);
-                            FfmpegConverterRunner.Invoke(converter, sourcePath, null, targetPath, null, settings);
+                            converter.ConvertMedia(sourcePath, null, targetPath, null, settings);
                         }
 
                         // Audio re-encode applies only to this format type combined with the
                         // non-default preset. The title is passed as escaped metadata, followed by
                         // per-preset quality arguments.
-                        if (Holder012.Invoke(VideoInfoFieldReader.Invoke(currentVideo), StringResources.Get(5660))
-                            && StringEqualityCheck.Invoke(FormatUrlReader.Invoke(currentVideo), StringResources.Get(5931)))
+                        if (currentVideo.FileFormat == StringResources.Get(5660)
+                            && string.Equals(currentVideo.Quality, StringResources.Get(5931)))
                         {
-                            string sourcePath = Holder036.Invoke(currentVideo);
-                            string targetPath = Holder127.Call(InstanceHolder084.Invoke(sourcePath, Constants.GetInt32(5240), Holder049.Invoke(sourcePath, (char)Constants.GetInt32(5244))), StringResources.Get(39205));
-                            FFMpegConverter converter = FfmpegConverterFactory.Call();
-                            FfmpegPathSetter.Invoke(converter, AppSettings.FfmpegPath);
+                            string sourcePath = currentVideo.FilePath;
+                            string targetPath = sourcePath.Substring(Constants.GetInt32(5240), sourcePath.LastIndexOf((char)Constants.GetInt32(5244))) + StringResources.Get(39205);
+                            FFMpegConverter converter = new FFMpegConverter();
+                            converter.FFMpegToolPath = AppSettings.FfmpegPath;
                             string qualityArgs = StringResources.Get(39959);
-                            if (Holder012.Invoke(FormatUrlReader.Invoke(currentVideo), StringResources.Get(5667)))
+                            if (currentVideo.Quality == StringResources.Get(5667))
                             {
                                 qualityArgs = StringResources.Get(39978);
                             }
-                            else if (Holder012.Invoke(FormatUrlReader.Invoke(currentVideo), StringResources.Get(5737)))
+                            else if (currentVideo.Quality == StringResources.Get(5737))
                             {
                                 qualityArgs = StringResources.Get(39959);
                             }
-                            else if (Holder012.Invoke(FormatUrlReader.Invoke(currentVideo), StringResources.Get(5803)))
+                            else if (currentVideo.Quality == StringResources.Get(5803))
                             {
                                 qualityArgs = StringResources.Get(39997);
                             }
-                            else if (Holder012.Invoke(FormatUrlReader.Invoke(currentVideo), StringResources.Get(5867)))
+                            else if (currentVideo.Quality == StringResources.Get(5867))
                             {
                                 qualityArgs = StringResources.Get(40016);
                             }
-                            else if (Holder012.Invoke(FormatUrlReader.Invoke(currentVideo), StringResources.Get(5931)))
+                            else if (currentVideo.Quality == StringResources.Get(5931))
                             {
                                 qualityArgs = StringResources.Get(40033);
                             }
-                            string metadataArgs = Holder080.Call(StringResources.Get(40050), EscapeQuotedArgument(Holder026.Invoke(currentVideo)), StringResources.Get(40087));
+                            string metadataArgs = StringResources.Get(40050) + EscapeQuotedArgument(currentVideo.Title) + StringResources.Get(40087);
                             // The input format is taken as the text after the last separator in
                             // the source path.
-                            string inputFormat = RatingHolder.Invoke(sourcePath, Holder049.Invoke(sourcePath, (char)Constants.GetInt32(5248)) + Constants.GetInt32(5252));
+                            string inputFormat = sourcePath.Substring(sourcePath.LastIndexOf((char)Constants.GetInt32(5248)) + Constants.GetInt32(5252));
                             string outputFormat = StringResources.Get(5660);
-                            ConvertSettings settings = ConvertSettingsFactory.Call();
+                            ConvertSettings settings = new ConvertSettings();
                             settings.AudioCodec = StringResources.Get(40092);
-                            settings.CustomOutputArgs = Holder127.Call(metadataArgs, qualityArgs);
-                            FfmpegConverterRunner.Invoke(converter, sourcePath, inputFormat, targetPath, outputFormat, settings);
+                            settings.CustomOutputArgs = metadataArgs + qualityArgs;
+                            converter.ConvertMedia(sourcePath, inputFormat, targetPath, outputFormat, settings);
                             // The intermediate file is removed after conversion. A locked file is
                             // left in place instead of failing an entry that has already
                             // converted.
-                            if (FileExistsCheck.Call(sourcePath))
+                            if (File.Exists(sourcePath))
                             {
                                 try
                                 {
-                                    InstanceHolder097.Call(sourcePath);
+                                    File.Delete(sourcePath);
                                 }
                                 catch (IOException)
                                 {
@@ -467,8 +464,8 @@ namespace App
                 {
                     // Any failure in download or conversion marks the entry failed, so it is
                     // retried up to the limit.
-                    InstanceHolder013.Invoke(currentVideo, StringResources.Get(39870));
-                    InstanceHolder012.Invoke(currentVideo, Constants.GetInt32(5256) != 0);
+                    currentVideo.Status = StringResources.Get(39870);
+                    currentVideo.IsDownloading = Constants.GetInt32(5256) != 0;
                 }
             }
             while (!IsCancellationRequested());
