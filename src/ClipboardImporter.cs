@@ -33,27 +33,27 @@ namespace App
             }
 
             int importedCount = 0;
-            string listUrl = string.Empty;
+            string listId = string.Empty;
             // A playlist key in the link's query decides whether the playlist path is offered; its
-            // value is kept in listUrl.
-            if (UrlHelper.ToDictionary(QueryParser.Parse(new Uri(UrlHelper.Normalize(UrlHelper.Prepare(clipboardText))))).TryGetValue(StringResources.Get(38899), out listUrl))
+            // value is kept in listId.
+            if (UrlHelper.ToDictionary(QueryParser.Parse(new Uri(UrlHelper.Normalize(UrlHelper.Prepare(clipboardText))))).TryGetValue(StringResources.Get(38899), out listId))
             {
                 MessageBoxResult promptResult = MessageBox.Show(StringResources.Get(40240), StringResources.Get(40414), (MessageBoxButton)Constants.Value(5480));
                 if (promptResult == (MessageBoxResult)Constants.Value(5484))
                 {
                     try
                     {
-                        // One listUrl value means the clipboard link is read as is; any other
+                        // One listId value means the clipboard link is read as is; any other
                         // value is appended to the configured list address.
-                        string source = listUrl == StringResources.Get(40449) ? clipboardText : string.Concat(AppSettings.listUrl, listUrl);
+                        string source = listId == StringResources.Get(40449) ? clipboardText : string.Concat(AppSettings.listUrl, listId);
                         List<VideoEntry> videos = await PlaylistReader.GetVideosAsync(source);
-                        string sourceTag = MainViewModel.GetInstance().SaveTo;
+                        string outputFolder = MainViewModel.GetInstance().SaveTo;
                         // If the list is empty or the title cannot be cleaned, First() throws and
                         // the entries fall back to the plain download folder.
                         try
                         {
                             string folder = MainViewModel.GetInstance().SaveTo;
-                            sourceTag = FormatStringHelper.Join(folder, FormatStringHelper.Limit(FormatStringHelper.Clean(videos.First().PlaylistTitle), Constants.Value(5504)));
+                            outputFolder = FormatStringHelper.Join(folder, FormatStringHelper.Limit(FormatStringHelper.Clean(videos.First().PlaylistTitle), Constants.Value(5504)));
                         }
                         catch
                         {
@@ -61,8 +61,8 @@ namespace App
 
                         // Pads positions to the digit count of the list size, so 120 videos give
                         // three digits and position 7 becomes "007".
-                        int pageCount = DigitCount(videos.Count);
-                        string numberFormat = string.Concat(StringResources.Get(40454), pageCount.ToString());
+                        int digitCount = DigitCount(videos.Count);
+                        string numberFormat = string.Concat(StringResources.Get(40454), digitCount.ToString());
                         foreach (VideoEntry entry in videos)
                         {
                             importedCount += 1;
@@ -72,7 +72,7 @@ namespace App
                             string quality = MainViewModel.GetInstance().SelectedVideoQuality.Value;
                             string formatGroup = MainViewModel.GetInstance().SelectedVideoQuality.Group;
                             int position = entry.Position;
-                            AddOrMove(new VideoInfoViewModel(title, videoId, fileFormat, quality, formatGroup, sourceTag, position.ToString(numberFormat)));
+                            AddOrMove(new VideoInfoViewModel(title, videoId, fileFormat, quality, formatGroup, outputFolder, position.ToString(numberFormat)));
                         }
                     }
                     catch

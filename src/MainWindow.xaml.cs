@@ -59,19 +59,19 @@ namespace App
         /// </summary>
         private void Window_Closing(object sender, CancelEventArgs e)
         {
-            bool userWantsToCancel = false;
+            bool downloadRunning = false;
 
             foreach (VideoInfoViewModel video in ViewModel.VideoList)
             {
                 // A status containing "%" is the shown sign that a download is still running.
                 if (video.DownloadStatus.Contains("%"))
                 {
-                    userWantsToCancel = true;
+                    downloadRunning = true;
                     break;
                 }
             }
 
-            if (userWantsToCancel)
+            if (downloadRunning)
             {
                     MessageBoxResult result = MessageBox.Show(Properties.Resources.cancel_downloads_text, Properties.Resources.cancel_downloads_title, MessageBoxButton.YesNo, MessageBoxImage.Question);
                     if (result == MessageBoxResult.No)
