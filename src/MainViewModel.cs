@@ -271,7 +271,7 @@ namespace App
             FolderBrowserDialog fbd = new FolderBrowserDialog();
             fbd.RootFolder = Environment.SpecialFolder.MyMusic;
             fbd.SelectedPath = this.SaveTo;
-            DialogResult result = fbd.ShowDialog();
+            fbd.ShowDialog();
             string text = fbd.SelectedPath;
             if (!string.IsNullOrEmpty(text))
             {
@@ -402,7 +402,7 @@ namespace App
         /// </summary>
         private void Navigate(object b)
         {
-            Process process = Process.Start(b as string);
+            Process.Start(b as string);
         }
 
         /// <summary>

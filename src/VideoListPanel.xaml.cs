@@ -25,9 +25,9 @@ namespace App
         /// </summary>
         private void Quality_ComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            var Combo1 = sender as ComboBox;
-            var selectedServer = Combo1.SelectedItem as QualityOption;
-            MainViewModel.GetInstance().QualityOptionChanged(selectedServer);
+            var comboBox = sender as ComboBox;
+            var selectedQuality = comboBox.SelectedItem as QualityOption;
+            MainViewModel.GetInstance().QualityOptionChanged(selectedQuality);
         }
 
         /// <summary>
@@ -76,8 +76,8 @@ namespace App
             var button = (Button)sender;
             if (button.DataContext is VideoInfoViewModel)
             {
-                var VIVM = (VideoInfoViewModel)button.DataContext;
-                ViewModel.VideoList.Remove(VIVM);
+                var video = (VideoInfoViewModel)button.DataContext;
+                ViewModel.VideoList.Remove(video);
             }
         }
 
@@ -97,7 +97,7 @@ namespace App
 
             foreach (VideoInfoViewModel item in remove)
             {
-                bool res = ViewModel.VideoList.Remove(item);
+                ViewModel.VideoList.Remove(item);
             }
 
             remove.Clear();
